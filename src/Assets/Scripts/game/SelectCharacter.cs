@@ -195,6 +195,8 @@ public class SelectCharacter : MonoBehaviour
 	public void OnClickRestore()
 	{
 		if(!DataControl.IsRegistUID()) return;
+		MakeExternOverlay();
+		IapControl.Restore(CallbackIapRestoreDog, CallbackIapRestoreDogEnd);
 	}
 
 	void CallbackIapRestoreDog(bool result, UnityEngine.Purchasing.PurchaseEventArgs args)

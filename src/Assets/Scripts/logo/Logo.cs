@@ -18,6 +18,7 @@ public class Logo : MonoBehaviour
 		SceneControl.EnterScene(gameObject, uiTr);
 		DataControl.Init();
 		IapControl.Init();
+		PrefabControl.MakeAdsManager(null);
 		FacebookControl.Init(CallbackFacebookInit);
         TnkAd.Plugin.Instance.applicationStarted();
     }

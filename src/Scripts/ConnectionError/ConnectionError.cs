@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ConnectionError : MonoBehaviour {
+
+	[HideInInspector]
+	public GameObject overlay;
+}

@@ -1,0 +1,92 @@
+// Stand-in for the Facebook SDK (Facebook.Unity), a sign-in service: Init calls back initialized;
+// login signs in a stand-in user; FB.API answers "/me" with that user and "/me/friends" with the
+// friends the host set; LogOut signs out.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+
+namespace Facebook.Unity
+{
+	public delegate void InitDelegate ();
+	public delegate void HideUnityDelegate (bool isUnityShown);
+	public delegate void FacebookDelegate<T> (T result) where T : IResult;
+
+	public enum HttpMethod { GET, POST, DELETE }
+
+	public interface IResult
+	{
+		string Error { get; }
+		string RawResult { get; }
+	}
+
+	public interface ILoginResult : IResult { }
+	public interface IGraphResult : IResult { }
+
+	class Result : ILoginResult, IGraphResult
+	{
+		public string Error { get; set; }
+		public string RawResult { get; set; }
+	}
+
+	public class AccessToken
+	{
+		public static AccessToken CurrentAccessToken { get; internal set; }
+		public string UserId { get; internal set; }
+	}
+
+	public static class FB
+	{
+		// the stand-in user and the friends the host set (id, name)
+		public static string UserId = "100000000000001";
+		public static string UserName = "Space Dog Player";
+		public static readonly Dictionary<string, string> Friends = new Dictionary<string, string> ();
+
+		public static bool IsInitialized { get; private set; }
+		public static bool IsLoggedIn { get; private set; }
+
+		public static void Init (InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
+		{
+			IsInitialized = true;
+			onInitComplete?.Invoke ();
+		}
+
+		public static void ActivateApp ()
+		{
+		}
+
+		public static void LogInWithReadPermissions (IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback = null)
+		{
+			IsLoggedIn = true;
+			AccessToken.CurrentAccessToken = new AccessToken { UserId = UserId };
+			callback?.Invoke (new Result { RawResult = JsonSerializer.Serialize (new { user_id = UserId }) });
+		}
+
+		public static void API (string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
+		{
+			Result result = new Result ();
+			if (!IsLoggedIn) {
+				result.Error = "not logged in";
+			} else if (query == "/me") {
+				result.RawResult = JsonSerializer.Serialize (new { id = UserId, name = UserName });
+			} else if (query == "/me/friends") {
+				result.RawResult = JsonSerializer.Serialize (new { data = Friends.Select (friend => new { id = friend.Key, name = friend.Value }) });
+			} else {
+				result.Error = "unknown query " + query;
+			}
+			callback?.Invoke (result);
+		}
+
+		public static void LogOut ()
+		{
+			IsLoggedIn = false;
+			AccessToken.CurrentAccessToken = null;
+		}
+
+		internal static void Reset ()
+		{
+			IsInitialized = false;
+			LogOut ();
+			Friends.Clear ();
+		}
+	}
+}

@@ -1,0 +1,60 @@
+// The tests' base: each test starts the program anew (the engine stand-in reset, PlayerPrefs in a
+// file of its own, the example's scene builders) with the game's hosts pointed at one server stand-in.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	static readonly WebApplication app = GameServer.Create (new[] { "--urls", "http://127.0.0.1:0" });
+	protected static readonly GameServer Server = app.Services.GetRequiredService<GameServer> ();
+
+	static GameTest ()
+	{
+		app.StartAsync ().Wait ();
+		HttpClient.DefaultProxy = new WebProxy (app.Urls.First ());
+	}
+
+	protected GameTest ()
+	{
+		PlayerPrefs.File = Path.Combine (Path.GetTempPath (), "spacedog-test-" + Guid.NewGuid () + ".json");
+		Restart ();
+		Scenes.Register ();
+	}
+
+	// a new start of the program; what was saved stays
+	protected static void Restart ()
+	{
+		Host.Reset ();
+		// the store controller is a static of IapControl's, gone when a real app restarts
+		typeof(IapControl).GetField ("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
+	}
+
+	// the script of that type and its private field's value
+	protected static T Get<T> (object script, string field)
+	{
+		return (T)script.GetType ().GetField (field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue (script);
+	}
+
+	protected static GameObject Child (GameObject parent, string name)
+	{
+		return parent.Hierarchy ().FirstOrDefault (o => o.name == name && o != parent);
+	}
+
+	public void Dispose ()
+	{
+		string errors = string.Join ("\n", Host.Errors);
+		Host.Reset ();
+		File.Delete (PlayerPrefs.File);
+		Assert.True (errors.Length == 0, errors);
+	}
+}

@@ -24,8 +24,13 @@ public abstract class GameTest : IDisposable
 		HttpClient.DefaultProxy = new WebProxy (app.Urls.First ());
 	}
 
+	// what the scripts logged with Debug.Log
+	protected readonly StringWriter Log = new StringWriter ();
+
 	protected GameTest ()
 	{
+		Console.SetOut (Log);
+		Server.Users.Clear ();
 		PlayerPrefs.File = Path.Combine (Path.GetTempPath (), "spacedog-test-" + Guid.NewGuid () + ".json");
 		Restart ();
 		Scenes.Register ();

@@ -44,6 +44,25 @@ public abstract class GameTest : IDisposable
 		typeof(IapControl).GetField ("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
 	}
 
+	protected static void BootToMain ()
+	{
+		Host.Load ("Logo");
+		Assert.True (Host.RunUntil (() => Host.Scene == "Main", 5f));
+	}
+
+	// the "Game" scene, its player playing
+	protected static Player StartGame ()
+	{
+		Host.Load ("Game");
+		Host.Run (0.6f);
+		return Host.Find<Player> ();
+	}
+
+	protected static GameObject Named (string name)
+	{
+		return Host.objects.LastOrDefault (obj => obj.name == name);
+	}
+
 	// the script of that type and its private field's value
 	protected static T Get<T> (object script, string field)
 	{

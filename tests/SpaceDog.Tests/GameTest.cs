@@ -58,6 +58,14 @@ public abstract class GameTest : IDisposable
 		return Host.Find<Player> ();
 	}
 
+	// the player lands on a planet the host put at that height
+	protected static void Land (Player player, float y, float scale = 1f)
+	{
+		GameObject planet = Scenes.Planet (player.transform.parent, "Planet", new Vector3 (1f, y, 0f));
+		planet.transform.localScale = new Vector3 (scale, scale, 1f);
+		player.gameObject.SendMessage ("OnCollisionEnter2D", new Collision2D (planet));
+	}
+
 	protected static GameObject Named (string name)
 	{
 		return Host.objects.LastOrDefault (obj => obj.name == name);

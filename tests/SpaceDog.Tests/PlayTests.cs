@@ -7,14 +7,6 @@ using Xunit;
 // jobs 4, 5 and 6: Player, TouchScreen, MovieCollider, ShakeField, Map, Level, DestroyObjectByCamera, BonusCollider
 public class PlayTests : GameTest
 {
-	static GameObject Land (Player player, float y, float scale = 1f)
-	{
-		GameObject planet = Scenes.Planet (player.transform.parent, "Planet", new Vector3 (1f, y, 0f));
-		planet.transform.localScale = new Vector3 (scale, scale, 1f);
-		player.gameObject.SendMessage ("OnCollisionEnter2D", new Collision2D (planet));
-		return planet;
-	}
-
 	static bool Over ()
 	{
 		return Get<bool> (Host.Find<Game> (), "isGameOver");

@@ -14,7 +14,7 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get; private set; }
+		internal static int frameCount { get; private set; }
 		static readonly DateTime start = DateTime.UtcNow;
 
 		public static float realtimeSinceStartup {
@@ -83,12 +83,10 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1080;
 		public static int height { get; private set; } = 1920;
 
 		public static void SetResolution (int width, int height, bool fullscreen)
 		{
-			Screen.width = width;
 			Screen.height = height;
 		}
 	}

@@ -44,7 +44,7 @@ namespace UnityEngine
 			get { return request.IsFaulted ? request.Exception.InnerException.Message : request.IsCanceled ? "canceled" : null; }
 		}
 
-		public byte[] bytes {
+		byte[] bytes {
 			get { return request.IsCompletedSuccessfully ? request.Result : new byte[0]; }
 		}
 

@@ -123,14 +123,21 @@ public class GameOverTests : GameTest
 		Assert.Null (Host.Find<Continue> ());
 	}
 
-	[Fact]
-	public void Continue ()
+	// a score of 5 after a best of 8, with these points
+	static Continue OfferContinue (int points)
 	{
 		DataControl.BestScore = 8;
-		DataControl.BonusPoint = 600;
+		DataControl.BonusPoint = points;
 		Crash (5);
 		Continue popup = Offered ();
 		Host.Frame ();
+		return popup;
+	}
+
+	[Fact]
+	public void Continue ()
+	{
+		Continue popup = OfferContinue (600);
 		Assert.Equal ("10", popup.numberText.text);
 		Assert.Equal ("600 / 500", popup.pointText.text);
 		Assert.Contains ("count", Host.Sounds);
@@ -148,11 +155,7 @@ public class GameOverTests : GameTest
 	[Fact]
 	public void WithTooFewPointsTheTotalShakesAndCloseOrTimeOutLeadToGameOver ()
 	{
-		DataControl.BestScore = 8;
-		DataControl.BonusPoint = 100;
-		Crash (5);
-		Continue popup = Offered ();
-		Host.Frame ();
+		Continue popup = OfferContinue (100);
 		popup.OnClickContinue ();
 		Assert.Contains ("play", Host.Find<TotalPoint> ().GetComponent<Animator> ().triggers);
 		Assert.Equal (100, DataControl.BonusPoint);

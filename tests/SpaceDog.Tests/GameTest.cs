@@ -1,6 +1,7 @@
 // The tests' base: each test starts the program anew (the engine stand-in reset, PlayerPrefs in a
 // file of its own, the example's scene builders) with the game's hosts pointed at one server stand-in.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -56,6 +57,21 @@ public abstract class GameTest : IDisposable
 		Host.Load ("Game");
 		Host.Run (0.6f);
 		return Host.Find<Player> ();
+	}
+
+	// the lobby's character select, after the boot
+	protected static SelectCharacter Lobby ()
+	{
+		BootToMain ();
+		Host.Frame ();
+		return Host.Find<SelectCharacter> ();
+	}
+
+	// scrolls the slot to the centre
+	protected static void Scroll (SelectCharacter select, int index)
+	{
+		select.slots.transform.localPosition = -Get<List<GameObject>> (select, "slotList") [index].transform.localPosition;
+		select.OnValueChange ();
 	}
 
 	// the player lands on a planet the host put at that height

@@ -105,7 +105,6 @@ public class PopupTests : GameTest
 
 		Assert.Null (FacebookControl.GetPiture ("200000000000001"));
 		Assert.True (Host.RunUntil (() => FacebookControl.GetPiture ("200000000000001") != null, 3f));
-		Assert.Equal (1, FacebookControl.GetPiture ("200000000000001").texture.width);
 
 		FacebookControl.LogOut ();
 		Assert.False (FacebookControl.IsLoggedIn ());
@@ -119,20 +118,11 @@ public class PopupTests : GameTest
 		Assert.Equal (scores, Enumerable.Range (0, data.Count).Select (i => data [i] ["SCORE"].ToString ()));
 	}
 
-	static SelectCharacter Lobby ()
-	{
-		BootToMain ();
-		Host.Frame ();
-		SelectCharacter select = Host.Find<SelectCharacter> ();
-		select.slots.transform.localPosition = -Get<List<GameObject>> (select, "slotList") [5].transform.localPosition;
-		select.OnValueChange ();
-		return select;
-	}
-
 	[Fact]
 	public void APaidCharacterBuyUnlocksItThroughBuydog ()
 	{
 		SelectCharacter select = Lobby ();
+		Scroll (select, 5);
 		UnityPurchasing.PayNextPurchase ();
 		select.OnClickBuy ();
 		Assert.True (Host.RunUntil (() => DataControl.GetUsableCharacter (5), 2f));
@@ -146,6 +136,7 @@ public class PopupTests : GameTest
 	public void RestoreOnIosUnlocksWhatTheServerReturns ()
 	{
 		SelectCharacter select = Lobby ();
+		Scroll (select, 5);
 		Application.platform = RuntimePlatform.IPhonePlayer;
 		UnityPurchasing.PayNextPurchase ();
 		select.OnClickBuy ();

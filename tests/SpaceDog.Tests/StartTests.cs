@@ -36,19 +36,6 @@ public class StartTests : GameTest
 		Assert.Equal (users, Server.Users.Count);
 	}
 
-	static SelectCharacter Lobby ()
-	{
-		BootToMain ();
-		Host.Frame ();
-		return Host.Find<SelectCharacter> ();
-	}
-
-	static void Scroll (SelectCharacter select, int index)
-	{
-		select.slots.transform.localPosition = -Get<List<GameObject>> (select, "slotList") [index].transform.localPosition;
-		select.OnValueChange ();
-	}
-
 	[Fact]
 	public void CharacterSelect ()
 	{

@@ -151,6 +151,12 @@ namespace UnityEngine
 
 		public void SetActive (bool value)
 		{
+			SetActive (value, true);
+		}
+
+		// start: run Start at once where it has not run (the host's own activations leave it to the frame)
+		internal void SetActive (bool value, bool start)
+		{
 			if (activeSelf == value) {
 				return;
 			}
@@ -161,7 +167,7 @@ namespace UnityEngine
 			}
 			foreach (GameObject obj in Hierarchy ().Where (obj => obj.activeInHierarchy).ToList ()) {
 				foreach (MonoBehaviour behaviour in obj.components.OfType<MonoBehaviour> ().ToList ()) {
-					behaviour.Enable (true);
+					behaviour.Enable (start);
 				}
 			}
 		}

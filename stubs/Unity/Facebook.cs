@@ -1,9 +1,10 @@
 // Stand-in for the Facebook SDK (Facebook.Unity), a sign-in service: Init calls back initialized;
-// login signs in a stand-in user; FB.API answers "/me" with that user and "/me/friends" with the
-// friends the host set; LogOut signs out.
+// login signs in a stand-in user, kept across starts in PlayerPrefs and restored at Init; FB.API
+// answers "/me" with that user and "/me/friends" with the friends the host set; LogOut signs out.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+using UnityEngine;
 
 namespace Facebook.Unity
 {
@@ -44,9 +45,12 @@ namespace Facebook.Unity
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get; private set; }
 
+		const string SignedIn = "FB.SignedIn";
+
 		public static void Init (InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
 		{
 			IsInitialized = true;
+			SignIn (PlayerPrefs.GetInt (SignedIn) == 1);
 			onInitComplete?.Invoke ();
 		}
 
@@ -56,8 +60,7 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions (IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback = null)
 		{
-			IsLoggedIn = true;
-			AccessToken.CurrentAccessToken = new AccessToken { UserId = UserId };
+			Save (true);
 			callback?.Invoke (new Result { RawResult = JsonSerializer.Serialize (new { user_id = UserId }) });
 		}
 
@@ -78,14 +81,27 @@ namespace Facebook.Unity
 
 		public static void LogOut ()
 		{
-			IsLoggedIn = false;
-			AccessToken.CurrentAccessToken = null;
+			Save (false);
 		}
 
+		static void Save (bool signedIn)
+		{
+			SignIn (signedIn);
+			PlayerPrefs.SetInt (SignedIn, signedIn ? 1 : 0);
+			PlayerPrefs.Save ();
+		}
+
+		static void SignIn (bool signedIn)
+		{
+			IsLoggedIn = signedIn;
+			AccessToken.CurrentAccessToken = signedIn ? new AccessToken { UserId = UserId } : null;
+		}
+
+		// a new start: what was saved stays
 		internal static void Reset ()
 		{
 			IsInitialized = false;
-			LogOut ();
+			SignIn (false);
 			Friends.Clear ();
 		}
 	}

@@ -62,6 +62,13 @@ public class GameOverTests : GameTest
 		Over ();
 		Assert.True (Host.RunUntil (() => Host.Find<JalterenGameAds> () != null, 2f));
 		Assert.Equal (20, DataControl.BestScore);
+
+		// left with the ad open, the next game over shows one again
+		Host.PressKey (KeyCode.Escape);
+		Assert.True (Host.RunUntil (() => Host.Scene == "Main", 2f));
+		Crash (5);
+		Over ();
+		Assert.True (Host.RunUntil (() => Host.Find<JalterenGameAds> () != null, 2f));
 	}
 
 	[Fact]

@@ -64,12 +64,15 @@ public class PopupTests : GameTest
 		Host.Run (0.1f);
 		Assert.True (option == null);
 
-		Host.Load ("Game");
+		Land (StartGame (), 6f);
 		option = Host.objects.Single (obj => obj.name == "Option");
 		option.SetActive (true);
 		option.GetComponent<Option> ().OnClickLobbyButton ();
 		Assert.Equal (1f, Time.timeScale);
 		Assert.True (Host.RunUntil (() => Host.Scene == "Main", 2f));
+		Host.Load ("Game");
+		Host.Frame ();
+		Assert.Equal ("0", Host.Find<Game> ().scoreText.text);
 	}
 
 	[Fact]

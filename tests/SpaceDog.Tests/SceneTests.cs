@@ -41,5 +41,8 @@ public class SceneTests : GameTest
 		Assert.Equal ("ConnectionError", popup.name);
 		Assert.Equal ("Overlay", overlay.name);
 		Assert.Equal (new[] { overlay.transform, popup.transform }, ui.transform.children);
+		popup.GetComponent<ConnectionError> ().OnClickClose ();
+		Host.Frame ();
+		Assert.Empty (ui.transform.children);
 	}
 }

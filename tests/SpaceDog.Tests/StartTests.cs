@@ -37,6 +37,21 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void AFacebookSignInIsKeptAndTheNextBootLoadsTheFriendsScores ()
+	{
+		SelectCharacter select = Lobby ();
+		Scroll (select, 2);
+		select.OnClickSelect ();
+		Assert.True (Host.RunUntil (() => Server.Users [DataControl.UID].FbId == FB.UserId));
+		Server.Users ["friend"] = new GameServer.User { Best = 9, FbId = "200000000000002" };
+		Host.Quit ();
+		Restart ();
+		FB.Friends ["200000000000002"] = "Friend";
+		BootToMain ();
+		Assert.Equal (2, DataControl.GetFriendData ().Count);
+	}
+
+	[Fact]
 	public void CharacterSelect ()
 	{
 		DataControl.SetUsableCharacter (6);

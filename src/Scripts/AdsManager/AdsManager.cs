@@ -5,6 +5,8 @@ public class AdsManager : MonoBehaviour {
 
 	public static AdsManager instance = null;
 
+	private JalterenGameAds ads;
+
 	// 시작
 	void Awake () {
 		instance = this;
@@ -13,6 +15,10 @@ public class AdsManager : MonoBehaviour {
 
 	// 게임 오버 광고
 	public void ShowAdsGameOver (int score) {
+		// 닫지 않고 장면과 함께 사라진 광고
+		if (ads == null) {
+			DataControl.IsOpenJalterenGameAds = false;
+		}
 		if (DataControl.IsOpenJalterenGameAds) {
 			return;
 		}
@@ -23,7 +29,7 @@ public class AdsManager : MonoBehaviour {
 	private void CallbackPromotion (JsonData item) {
 		DataControl.IsOpenJalterenGameAds = true;
 		GameObject obj = PrefabControl.MakeJalterenGameAds (SceneControl.GetScene ().transform);
-		JalterenGameAds ads = obj.GetComponent <JalterenGameAds> ();
+		ads = obj.GetComponent <JalterenGameAds> ();
 		ads.urlLink = item ["URL"].ToString ();
 		ads.clickGameId = item ["GAME_ID"].ToString ();
 		ads.resultDelegate = CallbackCloseAds;

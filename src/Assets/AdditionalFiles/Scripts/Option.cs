@@ -43,6 +43,8 @@ public class Option : MonoBehaviour
     public void OnClickLobbyButton()
     {
         CloseOption();
+        DataControl.Score = 0;
+        DataControl.IsContinue = false;
 
         SceneControl.MoveMainScene(thisTr.parent);
     }

@@ -7,9 +7,7 @@ public class ConnectionError : MonoBehaviour {
 
 	// 닫기 버튼
 	public void OnClickClose () {
-		if (overlay != null) {
-			Destroy (overlay);
-		}
-		Destroy (gameObject);
+		PrefabControl.RemoveObject (overlay);
+		PrefabControl.RemoveObject (gameObject);
 	}
 }

@@ -44,8 +44,12 @@ public class GameOverTests : GameTest
 		Assert.Equal ("bt_get_lock", over.getButton.image.sprite.name);
 		Assert.Equal ("0", Host.Find<TotalPoint> ().totalPointText.text);
 
-		Assert.True (Host.RunUntil (() => Host.Find<NewRecord> () != null && !Get<bool> (Host.Find<NewRecord> (), "isRankAni"), 3f));
+		Assert.True (Host.RunUntil (() => Host.Find<NewRecord> () != null, 3f));
 		NewRecord record = Host.Find<NewRecord> ();
+		// the counting waits 0.5 s
+		Host.Run (0.3f);
+		Assert.Equal ("0", record.scoreText.text);
+		Assert.True (Host.RunUntil (() => record.scoreText.text == "5" && !Get<bool> (record, "isRankAni")));
 		Assert.Equal ("1", record.rankText.text);
 		Assert.Equal ("5", record.scoreText.text);
 		Assert.True (record.rankArrow.activeSelf);

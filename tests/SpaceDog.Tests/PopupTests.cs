@@ -113,6 +113,13 @@ public class PopupTests : GameTest
 		Assert.False (FacebookControl.IsLoggedIn ());
 		Assert.Empty (FacebookControl.GetFriendIds ());
 		Assert.Null (DataControl.GetFriendData ());
+
+		// signed in again with no user info loaded: the friend load still ends
+		FacebookControl.Login ();
+		DataControl.ClearFriendData ();
+		loaded = false;
+		DataControl.LoadFriendData (() => loaded = true);
+		Assert.True (loaded);
 	}
 
 	static void JsonScores (string[] scores)

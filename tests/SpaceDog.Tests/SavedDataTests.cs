@@ -45,5 +45,9 @@ public class SavedDataTests : GameTest
 		new IntEncrypt (0, "isOpen", false).Set_Bool (true);
 		Assert.False (new IntEncrypt (0, "isOpen", false).Get_Bool ());
 		Assert.False (PlayerPrefs.HasKey ("isOpen_1"));
+		StringEncrypt unsaved = new StringEncrypt ("0", "name", false);
+		unsaved.Set ("Ann");
+		Assert.Equal ("Ann", unsaved.Get ());
+		Assert.False (PlayerPrefs.HasKey ("name"));
 	}
 }

@@ -2,6 +2,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -64,6 +66,31 @@ public class ServerTests : GameTest
 		} finally {
 			HttpClient.DefaultProxy = proxy;
 			silent.Stop ();
+		}
+	}
+
+	[Fact]
+	public void AnAnswerThatIsNoJsonReachesTheErrorDelegate ()
+	{
+		TcpListener portal = new TcpListener (IPAddress.Loopback, 0);
+		portal.Start ();
+		TcpClient client = null;
+		Task.Run (() => {
+			client = portal.AcceptTcpClient ();
+			client.GetStream ().Read (new byte[4096]);
+			client.GetStream ().Write (Encoding.ASCII.GetBytes ("HTTP/1.1 200 OK\r\nContent-Length: 6\r\n\r\n<html>"));
+		});
+		IWebProxy proxy = HttpClient.DefaultProxy;
+		try {
+			HttpClient.DefaultProxy = new WebProxy ("http://127.0.0.1:" + ((IPEndPoint)portal.LocalEndpoint).Port);
+			NetworkControl.SendRegist (null, code => error = code);
+			Assert.True (Host.RunUntil (() => error != 0, 3f));
+			Assert.Equal (2, error);
+			Assert.Contains ("RECV[regist.php]:<html>", Log.ToString ());
+		} finally {
+			HttpClient.DefaultProxy = proxy;
+			client?.Close ();
+			portal.Stop ();
 		}
 	}
 

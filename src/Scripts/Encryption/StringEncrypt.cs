@@ -63,8 +63,8 @@ public class StringEncrypt  {
 	public void SaveData () {
 		if (isSaveLoad) {
 			PlayerPrefs.SetString (key, originData);
-			checkData.Set (CreateEncryptKey(originData));
 		}
+		checkData.Set (CreateEncryptKey(originData));
 	}
 
 	// 데이터 읽기

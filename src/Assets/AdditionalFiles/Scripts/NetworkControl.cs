@@ -73,7 +73,7 @@ public class NetworkControl : MonoBehaviour
         sendData["FB_ID"] = fbId;
         sendData["FB_NAME"] = fbName;
 
-        Inst.Send("facebook_set.php", sendData, resultDelegate);
+        Inst.Send("facebook_set.php", sendData, resultDelegate, errorDelegate);
     }
 
     static public void SendFacebookDelete(string uid, NetworkLib.ResultDelegate resultDelegate = null, NetworkLib.ErrorDelegate errorDelegate = null)
@@ -81,7 +81,7 @@ public class NetworkControl : MonoBehaviour
         JsonData sendData = new JsonData();
         sendData["UID"] = uid;
 
-        Inst.Send("facebook_delete.php", sendData, resultDelegate);
+        Inst.Send("facebook_delete.php", sendData, resultDelegate, errorDelegate);
     }
 
     static public void SendFacebookInfo(string fbId, string myFbId, NetworkLib.ResultDelegate resultDelegate = null, NetworkLib.ErrorDelegate errorDelegate = null)

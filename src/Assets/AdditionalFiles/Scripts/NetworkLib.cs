@@ -53,9 +53,15 @@ public class NetworkLib
 		if(isTimeOut == false && www.isDone && www.error == null)
 		{
             Debug.Log("RECV[" + path + "]:" + www.text);
-			JsonData jsonData = JsonMapper.ToObject(www.text);
+			JsonData jsonData = null;
+			string result = null;
+			try {
+				jsonData = JsonMapper.ToObject(www.text);
+				result = jsonData["RESULT"].ToString();
+			} catch(Exception) {
+			}
             
-			if(jsonData["RESULT"].ToString() == "SUCCESS")
+			if(result == "SUCCESS")
 			{
 				bError = false;
 				

@@ -174,9 +174,9 @@ public class PluginsControl : MonoBehaviour
             result = true;
         }
 
-        if (resultDelegate != null)
+        if (_resultDelegate != null)
         {
-            resultDelegate(result);
+            _resultDelegate(result);
         }
         
         www.Dispose();

@@ -209,6 +209,9 @@ public class DataControl : MonoBehaviour
 		List<string> listFriendId = FacebookControl.GetFriendIds ();
 		string userId = FacebookControl.GetUserId ();
 		Inst.loadFriendCount = listFriendId.Count;
+		if (Inst.loadFriendCount == 0) {
+			Inst.CheckFriendLoad ();
+		}
 		for (int i = 0; i < Inst.loadFriendCount; ++i) {
 			NetworkControl.SendFacebookInfo (listFriendId [i], userId, Inst.CallbackFacebookInfo, Inst.CallbackFacebookInfoError);
 		}

@@ -273,6 +273,7 @@ public class FacebookControl : MonoBehaviour
 				Inst.imageList [userId] = Sprite.Create (www.texture, new Rect (0, 0, www.texture.width, www.texture.height), new Vector2 (0.5f, 0.5f));
 			} else {
 				Debug.Log(www.error + ":" + userId);
+				Inst.imageList.Remove (userId);
 			}
 			www.Dispose();
 		}

@@ -19,7 +19,7 @@ public class NewRecord : MonoBehaviour {
 	private int afterRank;
 	private int afterScore;
 	private float playTime;
-	private bool isRankAni = true;
+	private bool isRankAni = false;
 
 	public void SetBestInfo(JsonData item) {
 		SfxControl.Play("newrecord");

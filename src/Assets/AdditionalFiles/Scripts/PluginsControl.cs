@@ -20,8 +20,6 @@ public class PluginsControl : MonoBehaviour
     private string adsId = string.Empty;
     private string conversionLabel = string.Empty;
 
-    private ResultDelegate resultDelegate;
-    
     private AndroidJavaClass adwordsPlugins = null;
     
     private bool isReturnGetId = false;
@@ -160,8 +158,6 @@ public class PluginsControl : MonoBehaviour
 
     IEnumerator SendApi(string path, ResultDelegate _resultDelegate=null)
     {
-        resultDelegate = _resultDelegate;
-
         Debug.Log(path);
         WWW www = new WWW(path);
         while (!www.isDone)

@@ -75,16 +75,16 @@ public class ServerTests : GameTest
 		TcpListener portal = new TcpListener (IPAddress.Loopback, 0);
 		portal.Start ();
 		TcpClient client = null;
-		Task.Run (() => {
-			client = portal.AcceptTcpClient ();
-			client.GetStream ().Read (new byte[4096]);
-			client.GetStream ().Write (Encoding.ASCII.GetBytes ("HTTP/1.1 200 OK\r\nContent-Length: 6\r\n\r\n<html>"));
+		Task.Run (async () => {
+			client = await portal.AcceptTcpClientAsync ();
+			await client.GetStream ().ReadAsync (new byte[4096]);
+			await client.GetStream ().WriteAsync (Encoding.ASCII.GetBytes ("HTTP/1.1 200 OK\r\nContent-Length: 6\r\n\r\n<html>"));
 		});
 		IWebProxy proxy = HttpClient.DefaultProxy;
 		try {
 			HttpClient.DefaultProxy = new WebProxy ("http://127.0.0.1:" + ((IPEndPoint)portal.LocalEndpoint).Port);
 			NetworkControl.SendRegist (null, code => error = code);
-			Assert.True (Host.RunUntil (() => error != 0, 3f));
+			Assert.True (Host.RunUntil (() => error != 0));
 			Assert.Equal (2, error);
 			Assert.Contains ("RECV[regist.php]:<html>", Log.ToString ());
 		} finally {

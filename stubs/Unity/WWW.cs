@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.WWW: real HTTP with HttpClient, which takes the standard http_proxy
-// setting (that is how the game's hosts reach the server stand-in).
+// setting as it stands when the request is made (that is how the game's hosts reach the server stand-in).
 using System;
 using System.Net.Http;
 using System.Threading;
@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public class WWW : IDisposable
 	{
-		readonly HttpClient client = new HttpClient ();
+		readonly HttpClient client = new HttpClient (new HttpClientHandler { Proxy = HttpClient.DefaultProxy });
 		readonly CancellationTokenSource cancel = new CancellationTokenSource ();
 		readonly Task<byte[]> request;
 

@@ -105,8 +105,7 @@ public class GameOverTests : GameTest
 		Crash (1);
 		Over ().OnClickRetry ();
 		Assert.True (Host.RunUntil (() => Host.Find<GameOver> () == null && Host.Find<Game> () != null, 2f));
-		Host.Run (0.6f);
-		Host.Find<Player> ().gameObject.SendMessage ("OnCollisionEnter2D", new Collision2D (new GameObject ("Meteor")));
+		Playing ().gameObject.SendMessage ("OnCollisionEnter2D", new Collision2D (new GameObject ("Meteor")));
 		Over ().OnClickMain ();
 		Assert.True (Host.RunUntil (() => Host.Scene == "Main", 2f));
 
@@ -159,8 +158,7 @@ public class GameOverTests : GameTest
 		Assert.True (Host.RunUntil (() => popup == null && Host.Find<Player> () != null, 2f));
 		Assert.Equal (100, DataControl.BonusPoint);
 		Assert.True (DataControl.IsContinue);
-		Host.Run (0.6f);
-		Assert.Equal (2f, Get<Vector3> (Host.Find<Player> (), "planetPos").y);
+		Assert.Equal (2f, Get<Vector3> (Playing (), "planetPos").y);
 	}
 
 	[Fact]

@@ -55,8 +55,15 @@ public abstract class GameTest : IDisposable
 	protected static Player StartGame ()
 	{
 		Host.Load ("Game");
-		Host.Run (0.6f);
-		return Host.Find<Player> ();
+		return Playing ();
+	}
+
+	// runs frames until the scene's player plays, 0.5 s after the scene starts
+	protected static Player Playing ()
+	{
+		Player player = Host.Find<Player> ();
+		Assert.True (Host.RunUntil (() => Get<bool> (player, "isPlay"), 2f));
+		return player;
 	}
 
 	// the lobby's character select, after the boot

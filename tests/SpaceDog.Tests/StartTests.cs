@@ -137,7 +137,7 @@ public class StartTests : GameTest
 		Host.Frame ();
 		Assert.Equal (20f, Named ("BestLine").transform.position.y);
 		Assert.Equal ("0", Host.Find<Game> ().scoreText.text);
-		Host.Run (0.6f);
+		Playing ();
 		AudioSource bgm = Host.Find<BgmControl> ().GetComponent<AudioSource> ();
 		Assert.True (bgm.isPlaying && bgm.clip.name == "game" && bgm.pitch == 1f);
 		Assert.Equal (plays + 1, DataControl.PlayCount);

@@ -49,7 +49,7 @@ public class Continue : MonoBehaviour {
 		int bonusPoint = DataControl.BonusPoint;
 		sb.AppendFormat ("{0} / {1}", bonusPoint, DataControl.ContinueCost);
 		pointText.text = sb.ToString ();
-		gauge.fillAmount = (float)bonusPoint / (float)DataControl.ContinueCost;
+		gauge.fillAmount = (float)bonusPoint / DataControl.ContinueCost;
 	}
 
 	// 바꾸기

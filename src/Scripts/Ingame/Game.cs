@@ -194,7 +194,7 @@ public class Game : MonoBehaviour {
 
 		int bestScore = DataControl.BestScore;
 		if(DataControl.IsContinue == false && bestScore != 0) {
-			float rate = (float)DataControl.Score / (float)bestScore;
+			float rate = (float)DataControl.Score / bestScore;
 			if(rate >= continueRate) {
 				StartCoroutine(ContinueCoroutine());
 			}

@@ -40,7 +40,7 @@ public class GameOver : MonoBehaviour {
 			getButton.image.sprite = Factory.CreateSprite("Game/bt_get");
 		}
 		else {
-			guage.fillAmount = (float)bonusPoint / (float)getCharacterCost;
+			guage.fillAmount = (float)bonusPoint / getCharacterCost;
 			getButton.image.sprite = Factory.CreateSprite("Game/bt_get_lock");
 		}
 

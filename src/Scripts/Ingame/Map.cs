@@ -27,7 +27,7 @@ public class Map : MonoBehaviour {
 	}
 	
 	void SetStartPlanet() {
-		createLevelCount = (int)DataControl.Score / (int)createLevelIntervalY;
+		createLevelCount = DataControl.Score / (int)createLevelIntervalY;
 
 		Transform startPlanetTr = startPlanet.transform;
 		startPlanetTr.position = new Vector3(startPlanetTr.position.x, startPlanetTr.position.y + DataControl.Score, startPlanetTr.position.z);

@@ -93,7 +93,7 @@ public class Factory : MonoBehaviour
 		path.AppendFormat ("{0}/{1}", "Image", spriteName);
 
 		if (spriteDict.ContainsKey (path.ToString ())) {
-			return Instantiate ((Sprite)spriteDict [path.ToString ()]);
+			return Instantiate (spriteDict [path.ToString ()]);
 		} 
 		
 		Sprite sprite = Resources.Load<Sprite> (path.ToString ());
@@ -102,7 +102,7 @@ public class Factory : MonoBehaviour
 		}
 		
 		spriteDict [path.ToString ()] = sprite;
-		return Instantiate ((Sprite)spriteDict [path.ToString ()]);
+		return Instantiate (spriteDict [path.ToString ()]);
 	}
 
 	private static GameObject MakeObjectDontDestroy (string name)
@@ -117,10 +117,10 @@ public class Factory : MonoBehaviour
 		StringBuilder path = new StringBuilder ();
 		path.AppendFormat ("{0}/{1}", "Prefab", prefabName);
 		if (prefabDict.ContainsKey (path.ToString ())) {
-			return Instantiate ((GameObject)prefabDict [path.ToString ()]);
+			return Instantiate (prefabDict [path.ToString ()]);
 		} 
 
 		prefabDict [path.ToString ()] = Resources.Load<GameObject> (path.ToString ());
-		return Instantiate ((GameObject)prefabDict [path.ToString ()]);
+		return Instantiate (prefabDict [path.ToString ()]);
 	}
 }

@@ -53,7 +53,7 @@ public class SelectCharacter : MonoBehaviour
 	{
 		int maximum = DataControl.MaxCharacter;
 
-		float posX = -(slotSize * (int)(maximum / 2) - slotSize / 2F);
+		float posX = -(slotSize * (maximum / 2) - slotSize / 2F);
 		for(int i=0; i<maximum; i++)
 		{
 			var slot = PrefabControl.MakeCharacterSlot(slotsTr);

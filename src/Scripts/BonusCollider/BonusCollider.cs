@@ -10,7 +10,7 @@ public class BonusCollider : MonoBehaviour {
 	private Transform thisTr;
 
 	// 줄 y 값
-	private static Dictionary<string, int> fy = null;
+	private static Dictionary<string, int> lineY = null;
 
 	// 시작
 	private void Awake () {

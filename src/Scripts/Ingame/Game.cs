@@ -232,8 +232,8 @@ public class Game : MonoBehaviour {
 	}
 
 	void SendTapjoyGameOverScore(int score) {
-		int _10Unit = 20;
-		int convertScore = (score / _10Unit) * _10Unit;
+		int scoreUnit = 20;
+		int convertScore = (score / scoreUnit) * scoreUnit;
 		Debug.Log("SendTapjoyGameOverScore :" + convertScore);
 		Tapjoy.TrackEvent("Game", "GameOverScore", convertScore.ToString(), null, 1);
 	}

@@ -119,12 +119,12 @@ public class NetworkLib
     
     private int GetCheckSum(byte[] data)
     {
-        int numb = 0;
+        int sum = 0;
         for(int i=0; i<data.Length; i++)
         {
-            numb += data[i];
+            sum += data[i];
         }
         
-        return (numb % 1000);
+        return (sum % 1000);
     }
 }

@@ -76,21 +76,21 @@ public class ServiceControl : MonoBehaviour {
 	// OS 구하기
 	private int GetOS () {
 		
-		int sw = 0;
+		int os = 0;
 		#if !UNITY_EDITOR
 		{
 			#if UNITY_ANDROID
 			{
-				sw = 0;
+				os = 0;
 			}
 			#elif UNITY_IOS || UNITY_IPHONE
 			{
-				sw = 1;
+				os = 1;
 			}
 			#endif
 		}
 		#endif
-		return sw;
+		return os;
 	}
 
 }

@@ -326,7 +326,7 @@ public class Game : MonoBehaviour {
 		List<int> usableList = new List<int>();
 		for(int i=1, count=DataControl.MaxCharacter; i<count; i++) {
 			// 특수 캐릭터는 포함하지 않는다.
-			if(i == 2 || i == 3 || i == 4) {
+			if(i == (int)DataControl.SpecialCharacter.fblogin || i == (int)DataControl.SpecialCharacter.rate || i == (int)DataControl.SpecialCharacter.fblike) {
 				continue;
 			}
 

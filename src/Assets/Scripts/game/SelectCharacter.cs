@@ -133,15 +133,15 @@ public class SelectCharacter : MonoBehaviour
 			selectButton.interactable = true;
 			buyButton.gameObject.SetActive(false);
 
-			switch(selectCharacter)
+			switch((DataControl.SpecialCharacter)selectCharacter)
 			{
-				case 2 : // fb login
+				case DataControl.SpecialCharacter.fblogin :
 					selectButtonImage.sprite = Factory.CreateSprite("Game/bt_fblogin");
 					break;
-				case 3 : // rate
+				case DataControl.SpecialCharacter.rate :
 					selectButtonImage.sprite = Factory.CreateSprite("Game/bt_rate");
 					break;
-				case 4 : // fb like
+				case DataControl.SpecialCharacter.fblike :
 					selectButtonImage.sprite = Factory.CreateSprite("Game/bt_fblike");
 					break;
 				default :
@@ -163,15 +163,15 @@ public class SelectCharacter : MonoBehaviour
 		}
 		else
 		{
-			switch(selectCharacter)
+			switch((DataControl.SpecialCharacter)selectCharacter)
 			{
-				case 2 : // fb login
+				case DataControl.SpecialCharacter.fblogin :
 					OpenFacebookLogin();
 					break;
-				case 3 : // rate
+				case DataControl.SpecialCharacter.rate :
 					OpenRate();
 					break;
-				case 4 : // fb like
+				case DataControl.SpecialCharacter.fblike :
 					OpenFbLike();
 					break;
 			}
@@ -324,7 +324,7 @@ public class SelectCharacter : MonoBehaviour
 	{
 		if(result)
 		{
-			SetUsableCharacter(2);
+			SetUsableCharacter((int)DataControl.SpecialCharacter.fblogin);
 			DataControl.ClearFriendData();
 			DataControl.LoadFriendData(CallbackLoadFriendData);
 		}
@@ -348,13 +348,13 @@ public class SelectCharacter : MonoBehaviour
 		var sb = new StringBuilder();
 		sb.AppendFormat("market://details?id={0}", DataControl.AndroidRecommend);
 		Application.OpenURL(sb.ToString());
-		SetUsableCharacter(3);
+		SetUsableCharacter((int)DataControl.SpecialCharacter.rate);
 	}
 
 	void OpenFbLike()
 	{
 		Application.OpenURL("https://www.facebook.com/profile.php?id=100000000000000");
-		SetUsableCharacter(4);
+		SetUsableCharacter((int)DataControl.SpecialCharacter.fblike);
 	}
 
 	void SetUsableCharacter(int index)

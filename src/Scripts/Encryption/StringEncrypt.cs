@@ -36,9 +36,7 @@ public class StringEncrypt  {
 			if(originData.Length.Equals(0)){
 				SetDefaultData();
 			}else{
-				int tempData = CreateEncryptKey(originData);
-
-				if (checkData.Get() != tempData) {
+				if (checkData.Get() != CreateEncryptKey(originData)) {
 					SetDefaultData();
 				}
 			}
@@ -69,9 +67,7 @@ public class StringEncrypt  {
 
 	// 데이터 읽기
 	public string Get () {
-		int tempData = CreateEncryptKey(originData);
-
-		if (checkData.Get() != tempData) {
+		if (checkData.Get() != CreateEncryptKey(originData)) {
 			SetDefaultData();
 		}
 

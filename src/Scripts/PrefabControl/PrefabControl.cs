@@ -4,26 +4,22 @@ public class PrefabControl : MonoBehaviour {
 
 	// 페이드인
 	public static GameObject MakeFadeIn (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, "Etc/FadeIn");
-		return obj;
+		return Factory.MakePrefab (parent, "Etc/FadeIn");
 	}
 
 	// 페이드아웃
 	public static GameObject MakeFadeOut (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, "Etc/FadeOut");
-		return obj;
+		return Factory.MakePrefab (parent, "Etc/FadeOut");
 	}
 
 	// 어둡게 하기
 	public static GameObject MakeOverlay (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, "Etc/Overlay");
-		return obj;
+		return Factory.MakePrefab (parent, "Etc/Overlay");
 	}
 
 	// 광고매니져
 	public static GameObject MakeAdsManager (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, "Etc/AdsManager");
-		return obj;
+		return Factory.MakePrefab (parent, "Etc/AdsManager");
 	}
 
 	// 자사 게임 광고
@@ -44,8 +40,7 @@ public class PrefabControl : MonoBehaviour {
 
 	// 캐릭터와 종류
 	public static GameObject MakeSlot (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, "Rank/Slot");
-		return obj;
+		return Factory.MakePrefab (parent, "Rank/Slot");
 	}
 
 	// 게임 오버
@@ -74,62 +69,52 @@ public class PrefabControl : MonoBehaviour {
 
 	// 캐릭터 획득
 	public static GameObject MakeGetCharacter (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, "Game/GetCharacter");
-		return obj;
+		return Factory.MakePrefab (parent, "Game/GetCharacter");
 	}
 
 	// 레벨
 	public static GameObject MakeLevel (Transform parent, string name) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/Level/{0}", name));
-		return obj;
+		return Factory.MakePrefab (parent, string.Format("Game/Level/{0}", name));
 	}
 
 	// 캐릭터 슬롯
 	public static GameObject MakeCharacterSlot (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/CharacterSlot"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/CharacterSlot");
 	}
 
 	// 최고기록 줄
 	public static GameObject MakeBestLine (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/BestLine"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/BestLine");
 	}
 
 	// 착지 효과
 	public static GameObject MakeEffectLanding (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/EffectLanding"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/EffectLanding");
 	}
 
 	// 발사 효과
 	public static GameObject MakeEffectShoot (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/EffectShoot"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/EffectShoot");
 	}
 
 	// 충돌 효과
 	public static GameObject MakeEffectCrash (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/EffectCrash"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/EffectCrash");
 	}
 
 	// 보너스 효과
 	public static GameObject MakeEffectBonus (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/EffectBonus"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/EffectBonus");
 	}
 
 	// 액션 텍스트
 	public static GameObject MakeActionText (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/ActionText"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/ActionText");
 	}
 
 	// 친구 스코어
 	public static GameObject MakeFriendScore (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/FriendScore"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/FriendScore");
 	}
 
 	// 계속하기
@@ -142,8 +127,7 @@ public class PrefabControl : MonoBehaviour {
 
 	// 보너스 점수
 	public static GameObject MakeTotalPoint (Transform parent) {
-		GameObject obj = Factory.MakePrefab (parent, string.Format("Game/TotalPoint"));
-		return obj;
+		return Factory.MakePrefab (parent, "Game/TotalPoint");
 	}
 		
 	// 구매

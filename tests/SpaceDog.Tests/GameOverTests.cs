@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// jobs 7, 8 and 9: Game's end, GameOver, NewRecord, Continue, GetCharacter
+// Game's end, GameOver, NewRecord, Continue, GetCharacter
 public class GameOverTests : GameTest
 {
 	// plays to the score, then crashes

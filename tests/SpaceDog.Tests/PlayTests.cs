@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// jobs 4, 5 and 6: Player, TouchScreen, MovieCollider, ShakeField, Map, Level, DestroyObjectByCamera, BonusCollider
+// Player, TouchScreen, MovieCollider, ShakeField, Map, Level, DestroyObjectByCamera, BonusCollider
 public class PlayTests : GameTest
 {
 	static bool Over ()

@@ -6,7 +6,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// jobs 10, 11 and 13, and job 2's paid paths: BuyPoint, Option, FacebookControl with DataControl's friends, SelectCharacter
+// BuyPoint, Option, FacebookControl with DataControl's friends, SelectCharacter's paid paths
 public class PopupTests : GameTest
 {
 	static BuyPoint OpenBuyPoint ()

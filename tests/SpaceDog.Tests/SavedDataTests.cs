@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// job 16: IntEncrypt, StringEncrypt
+// IntEncrypt, StringEncrypt
 public class SavedDataTests : GameTest
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// jobs 18 and 19: SceneControl, PrefabControl.MakeConnectionError
+// SceneControl, PrefabControl.MakeConnectionError
 public class SceneTests : GameTest
 {
 	[Fact]

@@ -8,7 +8,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// jobs 17, 14, 12 and 20: NetworkLib, NetworkControl, ServiceControl, DataControl's rank data,
+// NetworkLib, NetworkControl, ServiceControl, DataControl's rank data,
 // AdsManager with JalterenGameAds, PluginsControl
 public class ServerTests : GameTest
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// job 15: SfxControl, SoundButton, BgmControl
+// SfxControl, SoundButton, BgmControl
 public class SoundTests : GameTest
 {
 	[Fact]

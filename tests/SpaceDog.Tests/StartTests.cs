@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// jobs 1, 2 and 3: Logo, SelectCharacter, Game's start
+// Logo, SelectCharacter, Game's start
 public class StartTests : GameTest
 {
 	[Fact]
